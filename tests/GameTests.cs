@@ -94,6 +94,7 @@ public class GameTests
         Look(90, -100);
         Assert.Equal(90, body.eulerAngles.y, 3);
         Assert.Equal(80, Scene.camera.eulerAngles.x, 3);
+        Assert.Equal(90, Scene.camera.eulerAngles.y, 3);
         Run(1, KeyCode.Space);
         Run(10);
         var rigidbody = player.GetComponent<Rigidbody>();
