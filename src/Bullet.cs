@@ -35,8 +35,12 @@ public class Bullet : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        // Any trigger contact returns the bullet to its pool, including the target it damages.
-        pool.Put(this.transform);
+        // Once fired, any trigger contact returns the bullet to its pool, including the target it
+        // damages; a bullet still charging stays with its shooter.
+        if(hasShot == true)
+        {
+            pool.Put(this.transform);
+        }
     }
 
 }

@@ -174,6 +174,11 @@ public class GameTests
         RunUntil(() => !bullet.gameObject.activeSelf);
         Assert.Equal(player.pool.transform, bullet.parent);
         Assert.Equal(0, bullet.position.y, 0);
+
+        // One still charging stays with the player when it grows into an enemy.
+        enemy.transform.position = new Vector3(-1.5f, 0.9f, 2.7f);
+        Run(10, KeyCode.Mouse0);
+        Assert.True(player.bulletLeft.gameObject.activeSelf);
     }
 
     [Fact]
