@@ -181,7 +181,7 @@ public class PlayerWeek9 : MonoBehaviour
                 currentEnergy -= minBulletEnergy;
                 bulletLeft = pool.Get(bulletPosiLeft.position, bulletPosiLeft.rotation, this.transform);
                 bulletLeft.forward = spot.position - bulletLeft.position; // create a bullet follow the bulletPosi
-                bulletLeftVolume = 8f / (10 * 10 * 10);
+                bulletLeftVolume = minBulletEnergy;
                 bulletLeft.localScale = new Vector3(0.2f, 0.2f, 0.2f);
             }
         }
@@ -227,7 +227,7 @@ public class PlayerWeek9 : MonoBehaviour
                 currentEnergy -= minBulletEnergy;
                 bulletRight = pool.Get(bulletPosiRight.position, bulletPosiRight.rotation, this.transform);
                 bulletRight.forward = spot.position - bulletRight.position; // create a bullet follow the bulletPosi
-                bulletRightVolume = 8f / (10 * 10 * 10);
+                bulletRightVolume = minBulletEnergy;
                 bulletRight.localScale = new Vector3(0.2f, 0.2f, 0.2f);
             }
         }
