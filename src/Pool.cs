@@ -32,8 +32,7 @@ public class Pool : MonoBehaviour
         else
         {
             GameObject copy = Instantiate(prefab, posi, rota, parent);
-            Transform copyT = copy.transform;
-            return copyT;
+            return copy.transform;
         }
     }
 
